@@ -8,6 +8,7 @@ public class MapPageManager : GamePageManager
 	public static int lvInCount;
     public MapPageViewController viewController;
 	public MapUIController uiController;
+	public ParticleSystem togetherParticle;
 
 	private void Awake()
 	{

@@ -58,7 +58,7 @@ public class MapPageViewController : MonoBehaviour
 
             m_haveUnlockMap = true;
             Transform lv = roadLvs.GetChild(m_currentUnlockMap - 1);
-            lv.GetComponent<SpriteRenderer>().color = new Color(150,195,227);
+            lv.GetComponent<SpriteRenderer>().color = new Color(150/255f, 195/255f, 227/255f);
             lv.GetComponent<Collider2D>().enabled = false;
         }
 	}

@@ -1,0 +1,12 @@
+/// <summary>
+/// Scene names.
+/// </summary>
+public static class MyScenesConfigs
+{
+    // The level scenes in map order (node lv1 is index 0); the seventh level is not in this code.
+    public static string[] LevelScenes =
+    {
+        "SaveThePrinceScene", "HairRestoreScene", "HairDecorationScene", "GarlandScene",
+        "PrinceMakeUpScene", "PrincessMakeUpScene", "Level7Scene"
+    };
+}
