@@ -26,11 +26,10 @@ public class BasePopUp : BaseView
         popup.transform.localScale = Vector3.zero;
         // Messenger skips the listener once the popup is destroyed.
         Messenger.AddListener("event_unlock_contents", popup.OnUnlockContents);
-        Messenger.DispatchEvent("event_popup");
         return popup;
     }
 
-    protected virtual void Start()
+    void Start()
     {
         StartPreLoad();
     }

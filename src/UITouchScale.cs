@@ -8,10 +8,7 @@ public class UITouchScale : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 {
     public void OnPointerDown(PointerEventData eventData)
     {
-        if (enabled)
-        {
-            transform.localScale = Vector3.one * 0.9f;
-        }
+        transform.localScale = Vector3.one * 0.9f;
     }
 
     public void OnPointerUp(PointerEventData eventData)

@@ -29,16 +29,18 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5;
-        public bool orthographic = true;
+        static Camera s_main;
+        // The first active enabled camera, else a new "Main Camera" at (0, 0, -10).
         public static Camera main
         {
             get
             {
-                var cam = Object.FindObjectOfType<Camera>();
-                if (cam) return cam;
-                var g = new GameObject("Main Camera") { tag = "MainCamera" };
-                g.transform.position = new Vector3(0, 0, -10);
-                return g.AddComponent<Camera>();
+                if (s_main && s_main.isActiveAndEnabled) return s_main;
+                s_main = Engine.Live().SelectMany(g => g.GetComponents<Camera>()).FirstOrDefault(c => c.enabled);
+                if (s_main) return s_main;
+                var go = new GameObject("Main Camera");
+                go.transform.position = new Vector3(0, 0, -10);
+                return s_main = go.AddComponent<Camera>();
             }
         }
         float Unit => 2 * orthographicSize / Screen.height;
@@ -70,7 +72,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     // Mouse and keys as fed by Player; a frame's down/up/keys and axis delta are fixed at the frame's start.
     public static class Input
@@ -105,7 +107,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public Vector2 offset;
-        public bool isTrigger;
         public virtual Bounds bounds => new Bounds(transform.TransformPoint(offset), Vector3.zero);
         public virtual bool OverlapPoint(Vector2 point) => false;
     }
@@ -149,17 +150,10 @@ namespace UnityEngine
         }
     }
 
-    public class Renderer : Behaviour
-    {
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
-    }
-
-    public class SpriteRenderer : Renderer
+    public class SpriteRenderer : Behaviour
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
     }
 
     public class Texture2D : Object
@@ -180,10 +174,7 @@ namespace UnityEngine
     {
         public Rect rect;
         public Texture2D texture;
-        public Vector2 pivot;
-        public float pixelsPerUnit = 100;
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100)
-            => new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
     }
 
     // Plays while Play()ed, until Stop() or `duration` seconds (host data) unless `loop`.
@@ -205,9 +196,7 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string name;
-        public float normalizedTime, length;
-        public bool IsName(string n) => name == n;
+        public float normalizedTime;
     }
 
     // Host data: `states` (state name -> length in seconds) and `defaultState`; the state's time runs while enabled.
@@ -215,7 +204,6 @@ namespace UnityEngine
     {
         public Dictionary<string, float> states = new Dictionary<string, float>();
         public string defaultState;
-        public float speed = 1;
         string m_state;
         float m_time;
         public void Play(string stateName, int layer = -1, float normalizedTime = 0)
@@ -224,9 +212,10 @@ namespace UnityEngine
             m_time = normalizedTime * Length;
         }
         float Length => states.TryGetValue(m_state ?? defaultState ?? "", out var l) && l > 0 ? l : 1;
-        internal void Advance(float dt) => m_time += dt * speed;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
-            => new AnimatorStateInfo { name = m_state ?? defaultState, length = Length, normalizedTime = m_time / Length };
+        internal void Advance(float dt) => m_time += dt;
+        // Back to the default state's start, as when the Animator is enabled or its object activated.
+        internal void Restart() { m_state = null; m_time = 0; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) => new AnimatorStateInfo { normalizedTime = m_time / Length };
     }
 
     public class AudioClip : Object
@@ -240,56 +229,34 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1;
-        public bool loop, mute, playOnAwake;
-        float m_start = -1, m_end;
-        public bool isPlaying => m_start >= 0 && isActiveAndEnabled && (loop || Time.time < m_end);
-        public void Play() => PlayDelayed(0);
-        public void PlayDelayed(float delay)
+        public bool loop;
+        float m_start = -1;
+        public bool isPlaying => m_start >= 0 && clip != null && isActiveAndEnabled && (loop || Time.time < m_start + clip.length);
+        public void Play()
         {
             if (clip == null) return;
-            m_start = Time.time + delay;
-            m_end = m_start + clip.length;
+            m_start = Time.time;
             Player.Record("sound " + clip.path);
-        }
-        public void PlayOneShot(AudioClip c, float volumeScale = 1)
-        {
-            if (c == null) return;
-            m_start = Time.time; m_end = Mathf.Max(m_end, m_start + c.length);
-            Player.Record("sound " + c.path);
         }
         public void Stop() => m_start = -1;
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
-    }
+    public class ScriptableObject : Object { }
 
-    // Prefabs come from Player.AddPrefab; AudioClip from Assets/Resources/<path>.wav; Sprite/Texture2D from <path>.png.
+    // Prefabs (a GameObject or a component of its root) come from Player.AddPrefab; AudioClip from Assets/Resources/<path>.wav.
     public static class Resources
     {
-        internal static Dictionary<(string, Type), Object> cache = new Dictionary<(string, Type), Object>();
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
-        public static Object Load(string path, Type type)
+        internal static Dictionary<string, AudioClip> clips = new Dictionary<string, AudioClip>();
+        public static T Load<T>(string path) where T : Object
         {
-            if (typeof(GameObject) == type || typeof(Component).IsAssignableFrom(type) || type == typeof(Object))
+            if (typeof(T) == typeof(AudioClip))
             {
-                var g = Player.Template(path);
-                if (g != null) return type == typeof(Component) || typeof(Component).IsAssignableFrom(type) ? g.GetComponent(type) : g;
-                if (type != typeof(Object)) return null;
+                string file = Path.Combine(Application.dataPath, "Resources", path + ".wav");
+                if (!clips.ContainsKey(path)) clips[path] = File.Exists(file) ? LoadWav(file, path) : null;
+                return clips[path] as T;
             }
-            if (cache.TryGetValue((path, type), out var o)) return o;
-            string file = Path.Combine(Application.dataPath, "Resources", path);
-            if ((type == typeof(AudioClip) || type == typeof(Object)) && File.Exists(file + ".wav"))
-                o = LoadWav(file + ".wav", path);
-            else if ((type == typeof(Sprite) || type == typeof(Texture2D)) && File.Exists(file + ".png"))
-            {
-                var tex = new Texture2D(2, 2) { name = Path.GetFileName(path) };
-                tex.LoadImage(File.ReadAllBytes(file + ".png"));
-                o = type == typeof(Texture2D) ? tex : Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-            }
-            return cache[(path, type)] = o;
+            var g = Player.Template(path);
+            return g == null ? null : typeof(T) == typeof(GameObject) ? g as T : g.GetComponent<T>();
         }
         // Length from the WAV header: data size / byte rate.
         static AudioClip LoadWav(string file, string path)
@@ -308,16 +275,9 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        internal static Dictionary<string, object> data = new Dictionary<string, object>();
-        public static int GetInt(string key, int defaultValue = 0) => data.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        internal static Dictionary<string, int> data = new Dictionary<string, int>();
+        public static int GetInt(string key, int defaultValue = 0) => data.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) => data[key] = value;
-        public static float GetFloat(string key, float defaultValue = 0) => data.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static void SetFloat(string key, float value) => data[key] = value;
-        public static string GetString(string key, string defaultValue = "") => data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static void SetString(string key, string value) => data[key] = value;
-        public static bool HasKey(string key) => data.ContainsKey(key);
-        public static void DeleteKey(string key) => data.Remove(key);
-        public static void Save() { }
     }
 
     public static class Application
@@ -334,7 +294,6 @@ namespace UnityEngine
         }
         public static string dataPath => Path.Combine(Root, "Assets");
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static bool isPlaying => true;
         public static void OpenURL(string url) => Player.Print("url " + url);
         public static void Quit() => Player.Print("quit");
     }
@@ -365,7 +324,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1 : 0;
-        public bool allowSceneActivation = true;
     }
 }

@@ -22,14 +22,10 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
         public override bool Equals(object o) => ReferenceEquals(this, o) || (o is null && destroyed);
         public override int GetHashCode() => base.GetHashCode();
-        public int GetInstanceID() => base.GetHashCode();
-        public override string ToString() => name + " (" + GetType().Name + ")";
 
-        public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null, false, null);
+        public static T Instantiate<T>(T original) where T : Object => Engine.Instantiate(original, null, false);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object
-            => Engine.Instantiate(original, parent, worldPositionStays, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent = null) where T : Object
-            => Engine.Instantiate(original, parent, true, position);
+            => Engine.Instantiate(original, parent, worldPositionStays);
         public static void Destroy(Object obj, float t = 0)
         {
             if (obj) Engine.pendingDestroy.Add((obj, Time.time + t));
@@ -42,8 +38,6 @@ namespace UnityEngine
             if (go.transform.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects.");
             else go.keep = true;
         }
-        public static T FindObjectOfType<T>() where T : Object
-            => Engine.Live().SelectMany(g => g.components).Where(c => c is Behaviour b ? b.enabled : true).OfType<T>().FirstOrDefault();
     }
 
     public sealed class GameObject : Object
@@ -52,9 +46,6 @@ namespace UnityEngine
         internal bool activeSelfValue = true, asset, keep;
         internal string prefab; // set on a prefab template (Resources.Load)
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
-        public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] types)
@@ -71,7 +62,6 @@ namespace UnityEngine
         public bool activeSelf => activeSelfValue;
         internal bool ActiveChain => activeSelfValue && (transform.parent == null || transform.parent.gameObject.ActiveChain);
         public bool activeInHierarchy => !destroyed && !asset && ActiveChain;
-        public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
         {
@@ -125,13 +115,6 @@ namespace UnityEngine
                 if (t.gameObject.ActiveChain && t.gameObject.GetComponent<T>() is T c && c != null) return c;
             return default;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = transform; t != null; t = t.parent)
-                if (includeInactive || t.gameObject.ActiveChain) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
-        }
 
         // By name, by path ("Canvas/Bar/Circle") or from a root ("/Canvas"); active objects only.
         public static GameObject Find(string name)
@@ -154,15 +137,10 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string t) => go.tag == t;
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type t) => go.GetComponent(t);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
     }
 
     public class Transform : Component, IEnumerable
@@ -210,8 +188,6 @@ namespace UnityEngine
             set => localEulerAngles = Norm(m_parent == null ? value : value - m_parent.eulerAngles);
         }
         static Vector3 Norm(Vector3 e) => new Vector3(Mathf.Repeat(e.x, 360), Mathf.Repeat(e.y, 360), Mathf.Repeat(e.z, 360));
-        public Quaternion rotation { get => Quaternion.Euler(eulerAngles); set => eulerAngles = value.eulerAngles; }
-        public Quaternion localRotation { get => Quaternion.Euler(localEulerAngles); set => localEulerAngles = value.eulerAngles; }
         public Vector3 lossyScale => m_parent == null ? localScale : Vector3.Scale(localScale, m_parent.lossyScale);
 
         public Vector3 TransformPoint(Vector3 p)
@@ -232,15 +208,12 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
         public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.children.IndexOf(this);
-        public void SetSiblingIndex(int i)
+        public void SetAsLastSibling()
         {
             if (m_parent == null) return;
             m_parent.children.Remove(this);
-            m_parent.children.Insert(Mathf.Clamp(i, 0, m_parent.children.Count), this);
+            m_parent.children.Add(this);
         }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public bool IsChildOf(Transform p) => this == p || (m_parent != null && m_parent.IsChildOf(p));
         // Path of child names ("a/b/c"); inactive children are found too.
         public Transform Find(string path)
         {
@@ -266,6 +239,7 @@ namespace UnityEngine
                 if (m_enabled == value) return;
                 m_enabled = value;
                 if (this is MonoBehaviour mb && go.activeInHierarchy && mb.awoken) Engine.SetLive(mb, value);
+                if (this is Animator a && value) a.Restart();
             }
         }
         public bool isActiveAndEnabled => enabled && go.activeInHierarchy;
@@ -291,9 +265,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.coroutines) if (c.owner == (object)this && c.root == routine) c.done = true; }
         public void StopCoroutine(Coroutine co) { if (co != null && co.owner == (object)this) co.done = true; }
         public void StopAllCoroutines() { foreach (var c in Engine.coroutines) if (c.owner == (object)this) c.done = true; }
-        public void Invoke(string method, float time) => Engine.invokes.Add((this, method, Time.time + time));
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.mb == (object)this);
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class YieldInstruction { }
@@ -302,7 +273,6 @@ namespace UnityEngine
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     // Waits while keepWaiting is true (checked each frame).
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -310,12 +280,6 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public void Reset() { }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_pred;
-        public WaitUntil(Func<bool> predicate) { m_pred = predicate; }
-        public override bool keepWaiting => !m_pred();
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -352,11 +316,10 @@ namespace UnityEngine
 
     public static class Time
     {
-        public static float time { get; internal set; }
+        internal static double t;
+        public static float time => (float)t;
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime => deltaTime;
         public static int frameCount { get; internal set; }
-        public static float timeScale = 1;
     }
 
     public static class Debug
@@ -375,11 +338,8 @@ namespace UnityEngine
     // Inspector attributes: no effect outside the editor.
     [AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field)] public class SpaceAttribute : Attribute { public SpaceAttribute(float height = 8) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute(int min = 3, int max = 3) { } }
+    [AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     // Honoured by AddComponent: the required component is added first.
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute { internal Type type; public RequireComponent(Type t) { type = t; } }
@@ -391,7 +351,6 @@ namespace UnityEngine
         internal static List<GameObject> created = new List<GameObject>();
         internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
-        internal static List<(MonoBehaviour mb, string method, float at)> invokes = new List<(MonoBehaviour, string, float)>();
         internal static List<(Object obj, float at)> pendingDestroy = new List<(Object, float)>();
         internal static int building;
 
@@ -444,7 +403,9 @@ namespace UnityEngine
         internal static void Activate(GameObject g)
         {
             if (building > 0 || !g.activeInHierarchy) return;
-            foreach (var c in g.components.ToArray()) if (c is MonoBehaviour mb) Wake(mb);
+            foreach (var c in g.components.ToArray())
+                if (c is MonoBehaviour mb) Wake(mb);
+                else if (c is Animator a) a.Restart();
             foreach (var t in g.transform.children.ToArray()) Activate(t.gameObject);
         }
         internal static void Deactivate(GameObject g)
@@ -478,7 +439,8 @@ namespace UnityEngine
                 g.destroyed = true;
                 objects.Remove(g);
             }
-            else if (obj is Component c && !(c is Transform))
+            else if (obj is Transform) Debug.LogError("Can't destroy a Transform.");
+            else if (obj is Component c)
             {
                 if (c is MonoBehaviour mb) { SetLive(mb, false); mb.StopAllCoroutines(); }
                 Kill(c);
@@ -498,11 +460,8 @@ namespace UnityEngine
         }
 
         // One frame, in the order the brief fixes.
-        internal static void Frame(float dt)
+        internal static void Frame()
         {
-            Time.frameCount++;
-            Time.deltaTime = dt * Time.timeScale;
-            Time.time += Time.deltaTime;
             foreach (var mb in behaviours.ToArray())
                 if (mb.live && !mb.started && !mb.destroyed) { mb.started = true; Call(mb, "Start"); }
             foreach (var mb in behaviours.ToArray())
@@ -510,18 +469,13 @@ namespace UnityEngine
             foreach (var a in Live().SelectMany(g => g.GetComponents<Animator>()).ToArray()) if (a.enabled) a.Advance(Time.deltaTime);
             foreach (var mb in behaviours.ToArray())
                 if (mb.live && !mb.destroyed && Method(mb.GetType(), "OnMouseOver") != null
-                    && mb.GetComponents<Collider2D>().Any(c => c.enabled && c.OverlapPoint(Input.MouseWorld))) Call(mb, "OnMouseOver");
+                    && mb.go.GetComponents<Collider2D>().Any(c => c.enabled && c.OverlapPoint(Input.MouseWorld))) Call(mb, "OnMouseOver");
             foreach (var co in coroutines.ToArray())
             {
                 if (co.done || co.frame == Time.frameCount || co.owner.destroyed || !co.owner.go.activeInHierarchy) continue;
                 if (co.ready == null || co.ready()) co.Step();
             }
             coroutines.RemoveAll(c => c.done);
-            foreach (var inv in invokes.Where(i => i.at <= Time.time + 1e-4f).ToArray())
-            {
-                invokes.Remove(inv);
-                if (inv.mb && inv.mb.go.activeInHierarchy) Call(inv.mb, inv.method);
-            }
             foreach (var mb in behaviours.ToArray())
                 if (mb.live && mb.started && !mb.destroyed) Call(mb, "LateUpdate");
             foreach (var d in pendingDestroy.Where(d => d.at <= Time.time + 1e-4f).ToArray())
@@ -532,7 +486,7 @@ namespace UnityEngine
         }
 
         // Instantiate: a prefab template is built afresh by its builder; anything else is cloned.
-        internal static T Instantiate<T>(T original, Transform parent, bool worldStays, Vector3? pos) where T : Object
+        internal static T Instantiate<T>(T original, Transform parent, bool worldStays) where T : Object
         {
             var src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null)
@@ -547,7 +501,6 @@ namespace UnityEngine
                 dst = src.prefab != null ? Player.BuildPrefab(src.prefab) : Clone(src);
                 dst.name = src.name + "(Clone)";
                 if (parent != null) dst.transform.SetParent(parent, worldStays);
-                if (pos.HasValue) dst.transform.position = pos.Value;
             }
             finally { EndBuild(); }
             if (original is GameObject) return dst as T;
@@ -577,7 +530,7 @@ namespace UnityEngine
         {
             var g = new GameObject(src.name);
             if (src.transform is RectTransform srt) { var rt = g.AddComponent<RectTransform>(); rt.sizeDelta = srt.sizeDelta; rt.anchorMin = srt.anchorMin; rt.anchorMax = srt.anchorMax; rt.pivot = srt.pivot; }
-            g.activeSelfValue = src.activeSelfValue; g.tag = src.tag; g.layer = src.layer;
+            g.activeSelfValue = src.activeSelfValue;
             var t = g.transform;
             if (parent != null) { t.m_parent = parent; parent.children.Add(t); }
             t.localPosition = src.transform.localPosition; t.localScale = src.transform.localScale; t.localEulerAngles = src.transform.localEulerAngles;

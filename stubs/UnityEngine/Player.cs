@@ -58,7 +58,9 @@ namespace UnityEngine
         }
 
         // One frame: a requested scene load, input, Start, Update, Animator, OnMouseOver, coroutines, LateUpdate, Destroy.
-        public static void Tick(float dt = 1 / 30f)
+        public static void Tick(float dt = 1 / 30f) => Tick(dt, null);
+        // events: what the EventSystem delivers in this frame, after the input is read.
+        static void Tick(float dt, Action events)
         {
             if (pendingScene != null)
             {
@@ -67,8 +69,12 @@ namespace UnityEngine
                 LoadScene(name);
                 op.isDone = true;
             }
+            Time.frameCount++;
+            Time.deltaTime = dt;
+            Time.t += dt == 1 / 30f ? 1 / 30.0 : dt; // exact frames: Run(5) ends at 5
             Input.NextFrame();
-            Engine.Frame(dt);
+            events?.Invoke();
+            Engine.Frame();
         }
         public static void Run(float seconds)
         {
@@ -76,7 +82,7 @@ namespace UnityEngine
         }
 
         // Input takes effect at the next Tick.
-        public static void MouseDown(Vector2 screen) { Input.mouse = screen; Input.held = Input.pendDown = true; }
+        public static void MouseDown(Vector2 screen) { Input.mouse = Input.lastMouse = screen; Input.held = Input.pendDown = true; }
         public static void MouseMove(Vector2 screen) => Input.mouse = screen;
         public static void MouseUp(Vector2 screen) { Input.mouse = screen; Input.held = false; Input.pendUp = true; }
         public static void KeyDown(KeyCode key) => Input.pendKeys.Add(key);
@@ -96,45 +102,48 @@ namespace UnityEngine
                     try { call(h); } catch (Exception e) { Debug.LogException(e); }
         }
 
-        // A tap on go at its screen point: pointer down, up and click handlers, then one frame.
+        // A tap on go at its screen point: pointer down, up and click handlers, in one frame.
         public static void Click(GameObject go)
         {
-            Vector2 p = Camera.main.WorldToScreenPoint(go.transform.position);
-            var data = new PointerEventData(null) { position = p, pressPosition = p, pointerEnter = go };
-            data.pointerPress = Handler<IPointerDownHandler>(go) ?? Handler<IPointerClickHandler>(go);
-            Send<IPointerDownHandler>(Handler<IPointerDownHandler>(go), h => h.OnPointerDown(data));
-            Send<IPointerUpHandler>(Handler<IPointerUpHandler>(go), h => h.OnPointerUp(data));
-            Send<IPointerClickHandler>(Handler<IPointerClickHandler>(go), h => h.OnPointerClick(data));
-            Tick();
+            var data = new PointerEventData { position = Camera.main.WorldToScreenPoint(go.transform.position) };
+            Tick(1 / 30f, () =>
+            {
+                Send<IPointerDownHandler>(Handler<IPointerDownHandler>(go), h => h.OnPointerDown(data));
+                Send<IPointerUpHandler>(Handler<IPointerUpHandler>(go), h => h.OnPointerUp(data));
+                Send<IPointerClickHandler>(Handler<IPointerClickHandler>(go), h => h.OnPointerClick(data));
+            });
         }
 
-        // A drag of go with the mouse from one screen point to another, one frame a step (steps + 2 frames).
+        // A drag of go with the mouse (Input too) between two screen points: down and begin drag in the first
+        // frame, one drag a frame for each step, then up and end drag in a last frame.
         public static void Drag(GameObject go, Vector2 fromScreen, Vector2 toScreen, int steps = 10)
         {
-            var data = new PointerEventData(null) { position = fromScreen, pressPosition = fromScreen, pointerEnter = go };
+            var data = new PointerEventData { position = fromScreen };
             var drag = Handler<IDragHandler>(go);
-            data.pointerPress = Handler<IPointerDownHandler>(go);
-            data.pointerDrag = drag;
             MouseDown(fromScreen);
-            Send<IPointerDownHandler>(data.pointerPress, h => h.OnPointerDown(data));
-            data.dragging = true;
-            Send<IBeginDragHandler>(drag, h => h.OnBeginDrag(data));
-            Tick();
+            Tick(1 / 30f, () =>
+            {
+                Send<IPointerDownHandler>(Handler<IPointerDownHandler>(go), h => h.OnPointerDown(data));
+                Send<IBeginDragHandler>(drag, h => h.OnBeginDrag(data));
+            });
             for (int i = 1; i <= steps; i++)
             {
                 var p = Vector2.Lerp(fromScreen, toScreen, (float)i / steps);
-                data.delta = p - data.position;
-                data.position = p;
                 MouseMove(p);
-                Send<IDragHandler>(drag, h => h.OnDrag(data));
-                Tick();
+                Tick(1 / 30f, () =>
+                {
+                    data.delta = p - data.position;
+                    data.position = p;
+                    Send<IDragHandler>(drag, h => h.OnDrag(data));
+                });
             }
             MouseUp(toScreen);
-            data.delta = Vector2.zero;
-            Send<IPointerUpHandler>(Handler<IPointerUpHandler>(go), h => h.OnPointerUp(data));
-            data.dragging = false;
-            Send<IEndDragHandler>(drag, h => h.OnEndDrag(data));
-            Tick();
+            Tick(1 / 30f, () =>
+            {
+                data.delta = Vector2.zero;
+                Send<IPointerUpHandler>(Handler<IPointerUpHandler>(go), h => h.OnPointerUp(data));
+                Send<IEndDragHandler>(drag, h => h.OnEndDrag(data));
+            });
         }
 
         // Clears everything (objects are destroyed with OnDisable/OnDestroy), registrations included.
@@ -142,11 +151,11 @@ namespace UnityEngine
         {
             foreach (var g in Engine.objects.ToArray()) if (g.transform.parent == null) Engine.DestroyNow(g);
             Engine.objects.Clear(); Engine.created.Clear(); Engine.behaviours.Clear(); Engine.coroutines.Clear();
-            Engine.invokes.Clear(); Engine.pendingDestroy.Clear(); Engine.building = 0;
+            Engine.pendingDestroy.Clear(); Engine.building = 0;
             s_scenes.Clear(); s_prefabs.Clear(); s_templates.Clear();
             activeScene = ""; pendingScene = null; pendingOp = null;
-            PlayerPrefs.data.Clear(); Resources.cache.Clear(); Input.Reset();
-            Time.time = Time.deltaTime = 0; Time.frameCount = 0; Time.timeScale = 1;
+            PlayerPrefs.data.Clear(); Resources.clips.Clear(); Input.Reset();
+            Time.t = Time.deltaTime = 0; Time.frameCount = 0;
             Random.rng = new System.Random(0);
             Log.Clear();
         }

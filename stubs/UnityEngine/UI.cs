@@ -8,7 +8,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1;
-        public bool interactable = true, blocksRaycasts = true;
     }
 }
 
@@ -23,60 +22,33 @@ namespace UnityEngine.UI
         public virtual void SetNativeSize() { }
     }
 
-    public class MaskableGraphic : Graphic { }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite;
-        public Type type;
-        public bool preserveAspect;
         float m_fill = 1;
         public float fillAmount { get => m_fill; set => m_fill = Mathf.Clamp01(value); }
         public override void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = sprite.rect.size; }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class Selectable : MonoBehaviour
-    {
-        public bool interactable = true;
-    }
-
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : MonoBehaviour, IPointerClickHandler
     {
         public class ButtonClickedEvent : UnityEvent { }
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-        public void OnPointerClick(PointerEventData eventData)
-        {
-            if (isActiveAndEnabled && interactable) onClick.Invoke();
-        }
+        public void OnPointerClick(PointerEventData eventData) => onClick.Invoke();
     }
 
-    public class Slider : Selectable
+    [RequireComponent(typeof(RectTransform))]
+    public class Slider : MonoBehaviour
     {
-        public class SliderEvent : UnityEvent<float> { }
-        public SliderEvent onValueChanged = new SliderEvent();
         public float minValue = 0, maxValue = 1;
-        public bool wholeNumbers;
         float m_value;
-        public float value
-        {
-            get => m_value;
-            set
-            {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (wholeNumbers) v = Mathf.RoundToInt(v);
-                if (v == m_value) return;
-                m_value = v;
-                onValueChanged.Invoke(v);
-            }
-        }
+        public float value { get => m_value; set => m_value = Mathf.Clamp(value, minValue, maxValue); }
     }
 }
 
@@ -90,23 +62,10 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    public class EventSystem : MonoBehaviour
+    // Screen points.
+    public class PointerEventData
     {
-        public static EventSystem current => null;
-    }
-
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
-    // position, delta and pressPosition are screen points.
-    public class PointerEventData : BaseEventData
-    {
-        public Vector2 position, delta, pressPosition;
-        public GameObject pointerPress, pointerDrag, pointerEnter;
-        public bool dragging;
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public Vector2 position, delta;
     }
 }
 
@@ -125,7 +84,6 @@ namespace UnityEngine.Events
         List<UnityAction> m_calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => m_calls.Add(call);
         public void RemoveListener(UnityAction call) => m_calls.Remove(call);
-        public void RemoveAllListeners() => m_calls.Clear();
         public void Invoke() { foreach (var c in m_calls.ToArray()) c(); }
         internal override UnityEventBase Copy()
         {
@@ -140,7 +98,6 @@ namespace UnityEngine.Events
         List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => m_calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => m_calls.Remove(call);
-        public void RemoveAllListeners() => m_calls.Clear();
         public void Invoke(T0 arg0) { foreach (var c in m_calls.ToArray()) c(arg0); }
         internal override UnityEventBase Copy()
         {
