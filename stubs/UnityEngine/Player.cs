@@ -88,8 +88,11 @@ namespace UnityEngine
         public static void KeyDown(KeyCode key) => Input.pendKeys.Add(key);
 
         // The first active object (itself, then its parents) with an enabled component implementing T.
+        // A graphic that is no raycast target lets the pointer through: nothing on it is hit.
         static GameObject Handler<T>(GameObject go)
         {
+            var graphic = go ? go.GetComponent<UnityEngine.UI.Graphic>() : null;
+            if (graphic != null && !graphic.raycastTarget) return null;
             for (var t = go ? go.transform : null; t != null; t = t.parent)
                 if (t.gameObject.activeInHierarchy && t.gameObject.components.Any(c => c is T && (!(c is Behaviour b) || b.enabled))) return t.gameObject;
             return null;
