@@ -37,11 +37,6 @@ public class BasePopUp : BaseView
     protected override void PreLoadComplete()
     {
         base.PreLoadComplete();
-        // Icons bought before the popup opened are unlocked at once.
-        if (UnlockManager.instance.IsContentsUnlocked())
-        {
-            OnUnlockContents();
-        }
         OnStart();
         AudioManager.Instance.PlaySoundEffect("UI/pop_up_open");
         transform.DOLocalMove(Vector3.zero, 0.5f);
