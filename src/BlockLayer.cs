@@ -7,6 +7,12 @@ public static class BlockLayer
 {
     static GameObject m_layer;
 
+    // While up, taps on world sprites are blocked too (SpriteLayerInputManager).
+    public static bool isShowing
+    {
+        get { return m_layer != null; }
+    }
+
     public static void Show(string prefabName)
     {
         if (m_layer != null) return;

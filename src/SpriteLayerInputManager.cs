@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.Events;
 
 /// <summary>
-/// Taps on world sprites: a mouse press over an enabled Collider2D raises onTouch with that object.
+/// Taps on world sprites: a mouse press over an enabled Collider2D raises onTouch with that object,
+/// unless the block layer is up (as the UI over them would take the tap).
 /// </summary>
 public class SpriteLayerInputManager : MonoBehaviour
 {
@@ -16,7 +17,7 @@ public class SpriteLayerInputManager : MonoBehaviour
 
     void Update()
     {
-        if (!Input.GetMouseButtonDown(0)) return;
+        if (!Input.GetMouseButtonDown(0) || BlockLayer.isShowing) return;
         Vector2 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         Collider2D hit = Physics2D.OverlapPoint(point);
         if (hit != null && hit.enabled)

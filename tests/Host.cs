@@ -16,6 +16,8 @@ public static class Host
         BasePageManager.loadedSprite.Clear();
         MapPageManager.lvInCount = 0;
         UnlockManager.currentLv = 1;
+        Loading.prevSceneName = null;
+        ModuleManager.Instance.modules.Clear();
         Scenes.AddCommonPrefabs();
     }
 
