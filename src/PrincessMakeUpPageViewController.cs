@@ -61,7 +61,8 @@ public class PrincessMakeUpPageViewController : MonoBehaviour {
 			// Each active child of the carried-over character whose name matches a local part
 			// takes that part's place and local transform; the local part is destroyed
 			// immediately, so a later Find sees only the new one.
-			foreach (var trans in newChild.GetComponentsInChildren<Transform>()) {
+			// Inactive included: level 4 hid the carried root when its scene closed.
+			foreach (var trans in newChild.GetComponentsInChildren<Transform>(true)) {
 				if (trans != newChild) { 
 					if (trans.gameObject.activeSelf && dic.ContainsKey(trans.name)) {
 						Transform old = dic[trans.name];
