@@ -58,7 +58,8 @@ public class GarlandPageViewController : MonoBehaviour {
             }
 
             Transform sCharacter = (BasePageManager.sharedData["CharacterLevel3"] as GameObject).transform;
-            Transform[] sCharacterChildren = sCharacter.GetComponentsInChildren<Transform>();
+            // Inactive included: level 3 hid the carried root when its scene closed.
+            Transform[] sCharacterChildren = sCharacter.GetComponentsInChildren<Transform>(true);
             foreach (Transform schild in sCharacterChildren)
             {
                 // Only active, name-matched parts replace the local ones; each replaced part takes
