@@ -1,4 +1,3 @@
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -30,30 +29,15 @@ public class ToolIconButton : MonoBehaviour, IPointerClickHandler
         m_OnClick.Invoke(gameObject);
         // Popups finish their tool themselves when they close.
         if (GetComponentInParent<BasePopUp>() != null) return;
-        for (Transform t = transform; t != null; t = t.parent)
-        {
-            LevelUIController ui = t.GetComponent<LevelUIController>();
-            if (ui)
-            {
-                if (ui.finishToolAction != null) ui.finishToolAction();
-                break;
-            }
-        }
+        LevelUIController ui = GetComponentInParent<LevelUIController>();
+        if (ui && ui.finishToolAction != null) ui.finishToolAction();
     }
 
-    // Hides the "Lock" child, if any.
+    // Hides the "Lock" child, if any (at once: no effect is shown).
     public void Unlock(bool showEffect)
     {
         isLock = false;
         Transform lockIcon = transform.Find("Lock");
-        if (!lockIcon) return;
-        if (showEffect)
-        {
-            lockIcon.DOScale(0, 0.3f).OnComplete(() => lockIcon.gameObject.SetActive(false));
-        }
-        else
-        {
-            lockIcon.gameObject.SetActive(false);
-        }
+        if (lockIcon) lockIcon.gameObject.SetActive(false);
     }
 }

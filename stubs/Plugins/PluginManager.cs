@@ -35,8 +35,11 @@ public class PluginManager
 
     public void AddNetworkCheckCallBack(Action<string> cb)
     {
-        Debug.Log("plugin: network check");
-        m_host.StartCoroutine(NextFrame(() => cb("network ok")));
+        m_host.StartCoroutine(NextFrame(() =>
+        {
+            Debug.Log("plugin: network check answered");
+            cb("network ok");
+        }));
     }
 
     public void Purchase(string productId, Action<bool> done)
