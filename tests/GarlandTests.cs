@@ -157,10 +157,9 @@ public class GarlandTests
         Assert.Equal(5, ui.toolsFinishedCount);
         Player.Click(ui.btnProgress.gameObject);
         Player.Run(2.5f);
-        Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
-        Assert.Equal(5, UnlockManager.instance.GetUnlockMapLevel());
+        Host.OnMap(5);
         Assert.True(((GameObject)BasePageManager.sharedData["CharacterLevel4"]).transform.Find("Garland").gameObject.activeSelf);
-        Assert.DoesNotContain(Player.Log, l => l.StartsWith("error"));
+        Host.NoErrors();
     }
 
     // Level 3's kept character (a hidden root): its active parts replace the same-named local ones

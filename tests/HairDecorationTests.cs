@@ -121,11 +121,10 @@ public class HairDecorationTests
         Player.Run(1);
         Player.Click(ui.btnProgress.gameObject);
         Player.Run(2.5f);
-        Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
-        Assert.Equal(4, UnlockManager.instance.GetUnlockMapLevel());
+        Host.OnMap(4);
         var kept = (GameObject)BasePageManager.sharedData["CharacterLevel3"];
         Assert.Equal("HairDecoration/hair/hair2.png", kept.transform.Find("HairStyle").GetComponent<SpriteRenderer>().sprite.name);
-        Assert.DoesNotContain(Player.Log, l => l.StartsWith("error"));
+        Host.NoErrors();
     }
 
     // An icon "..._n" picks sprite n + 1 and the one shown is not loaded again; styles 1, 3 and 4 are

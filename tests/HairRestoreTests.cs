@@ -184,7 +184,6 @@ public class HairRestoreTests
         foreach (string b in bottles) Drag(popup.Find("Bottles/Bottle" + b), popup.Find("Pot").position, 3);
     }
 
-    static void NoErrors() => Assert.DoesNotContain(Player.Log, l => l.StartsWith("error"));
 
     [Fact]
     public void LevelTwoPlaysFromTheStoryboardToTheMap()
@@ -218,9 +217,8 @@ public class HairRestoreTests
         Assert.Equal(1, View.curlyBlondHairBack.color.a);
 
         Click(ui.btnProgress, 2.5f);
-        Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
-        Assert.Equal(3, UnlockManager.instance.GetUnlockMapLevel());
-        NoErrors();
+        Host.OnMap(3);
+        Host.NoErrors();
     }
 
     [Fact]
@@ -240,7 +238,7 @@ public class HairRestoreTests
         Drag(ui.showerTool, Row(2.5f), 2);
         var water = View.waterLayer.GetComponentInChildren<BoxCollider2D>();
         Assert.True(ui.isToolFinished("Shower") && water.enabled && water.GetComponent<SpriteRenderer>().color.a == 1);
-        NoErrors();
+        Host.NoErrors();
     }
 
     [Fact]
@@ -272,6 +270,6 @@ public class HairRestoreTests
         Assert.Equal(0.875f, dye.slider.value);
         Stir(dye.stickTool, dye.stickTool.position, 1, 2);
         Assert.True(!dye && ui.isToolFinished("EmptyBowl") && ui.fullBowTool.gameObject.activeSelf);
-        NoErrors();
+        Host.NoErrors();
     }
 }

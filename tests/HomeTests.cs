@@ -15,7 +15,6 @@ public class HomeTests
 
     static void Click(string name) => Player.Click(GameObject.Find(name));
     static int Count(string line) => Player.Log.Count(l => l == line);
-    static void NoErrors() => Assert.DoesNotContain(Player.Log, l => l.StartsWith("error"));
 
     [Fact]
     public void IntroThenLogoPrivacyStoreAndPlay()
@@ -39,7 +38,7 @@ public class HomeTests
         Player.Run(1.3f);
         Assert.Contains("sound Voice/HomePage/play", Player.Log);
         Assert.Contains("scene StoryScene", Player.Log);
-        NoErrors();
+        Host.NoErrors();
     }
 
     [Fact]
@@ -73,7 +72,7 @@ public class HomeTests
         Assert.DoesNotContain("quit", Player.Log);
         Player.Run(0.3f);
         Assert.Equal(1, Count("quit"));
-        NoErrors();
+        Host.NoErrors();
     }
 
     [Fact]
@@ -93,6 +92,6 @@ public class HomeTests
         Assert.Null(GameObject.Find("RateUsWhy(Clone)"));
         Assert.True(UnlockManager.instance.GetRateused());
         Assert.Contains(Player.Log, l => l.StartsWith("url market://"));
-        NoErrors();
+        Host.NoErrors();
     }
 }

@@ -29,6 +29,19 @@ public static class Host
         Player.Tick();
     }
 
+    // Nothing the game ran logged an error (the player logs exceptions as Unity does).
+    public static void NoErrors()
+    {
+        Assert.DoesNotContain(Player.Log, l => l.StartsWith("error"));
+    }
+
+    // The level ended on the map with the given map level unlocked.
+    public static void OnMap(int unlocked)
+    {
+        Assert.Equal("MapScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal(unlocked, UnlockManager.instance.GetUnlockMapLevel());
+    }
+
     public static Vector2 Screen(Vector3 world)
     {
         return Camera.main.WorldToScreenPoint(world);

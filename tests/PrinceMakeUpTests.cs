@@ -165,9 +165,8 @@ public class PrinceMakeUpTests
         Player.Run(1);
         Player.Click(ui.btnProgress.gameObject);
         Player.Run(3);
-        Assert.Equal("MapScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.Equal(6, UnlockManager.instance.GetUnlockMapLevel());
-        Assert.DoesNotContain(Player.Log, l => l.StartsWith("error"));
+        Host.OnMap(6);
+        Host.NoErrors();
     }
 
     [Fact]

@@ -144,9 +144,8 @@ public class PrincessMakeUpTests
         Player.Run(1);
         Player.Click(ui.btnProgress.gameObject);
         Player.Run(3);
-        Assert.Equal("MapScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.Equal(7, UnlockManager.instance.GetUnlockMapLevel());
-        Assert.DoesNotContain(Player.Log, l => l.StartsWith("error"));
+        Host.OnMap(7);
+        Host.NoErrors();
     }
 
     [Fact]

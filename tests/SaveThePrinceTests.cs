@@ -231,10 +231,9 @@ public class SaveThePrinceTests
         Assert.Equal(1, UnlockManager.instance.GetUnlockMapLevel());
         foreach (float l in new[] { 3, 3, 6.5f, 4, 5 }) Next(l + 2);
         Player.Run(3);
-        Assert.Equal("MapScene", SceneManager.GetActiveScene().name);
-        Assert.Equal(2, UnlockManager.instance.GetUnlockMapLevel());
+        Host.OnMap(2);
         Assert.Equal(2, BasePageManager.sharedData["UnlockedMap"]);
-        Assert.DoesNotContain(Player.Log, l => l.StartsWith("error"));
+        Host.NoErrors();
     }
 
     [Fact]

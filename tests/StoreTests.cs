@@ -21,7 +21,6 @@ public class StoreTests
 
     static void Tap(string button) { Player.Click(Store("/" + button)); Player.Run(1); }
 
-    static void Done() => Assert.DoesNotContain(Player.Log, l => l.StartsWith("error"));
 
     // PrinceMakeUpScene as the editor holds what this job reaches; the icon is returned.
     static ToolIconButton[] AddPrinceScene()
@@ -84,7 +83,7 @@ public class StoreTests
         Assert.Null(Store());
         Assert.NotNull(GameObject.Find("Canvas/StoryBoardPopup(Clone)"));
         Assert.False(Locked(icon[0]));
-        Done();
+        Host.NoErrors();
     }
 
     // The full version unlocks the icons of an open popup and the level, and drops the map's ad.
@@ -112,7 +111,7 @@ public class StoreTests
         Assert.False(Locked(hair) || Locked(icon[0]));
         Assert.NotNull(GameObject.Find("Canvas/StoryBoardPopup(Clone)"));
         Assert.True(PluginManager.Instance.IsAdRemovedByIAP);
-        Done();
+        Host.NoErrors();
     }
 
     // Unpaid, the map asks for an ad; no ads bought from the home page's store, it asks for none.
@@ -137,7 +136,7 @@ public class StoreTests
             Player.Run(1);
         }
         Assert.Equal(new[] { "comb1.0_home", "comb1.0_map ad", "comb1.0_home", "comb1.0_map" }, ModuleManager.Instance.modules);
-        Done();
+        Host.NoErrors();
     }
 
     // Issue 5: the saved current level and the highest map level come back after Init.

@@ -61,7 +61,6 @@ public class StoryMapTests
 
     static bool Open(int lv) => Node(lv).GetComponent<Collider2D>().enabled && Node(lv).GetComponent<SpriteRenderer>().color == Color.white;
     static bool Rating() => GameObject.Find("RateUsWhy(Clone)");
-    static void NoErrors() => Assert.DoesNotContain(Player.Log, l => l.StartsWith("error"));
 
     [Fact]
     public void StoryPagesWithVoicesThenMap()
@@ -95,7 +94,7 @@ public class StoryMapTests
         Player.Run(1);
         Assert.Contains("scene MapScene", Player.Log);
         Assert.Empty(ModuleManager.Instance.modules);
-        NoErrors();
+        Host.NoErrors();
     }
 
     [Fact]
@@ -121,7 +120,7 @@ public class StoryMapTests
         Assert.Equal(new[] { 1, 2, 3 }, Walk(3));
         Assert.Contains("scene HairDecorationScene", Player.Log);
         Assert.Equal(3, PlayerPrefs.GetInt("currentLv"));
-        NoErrors();
+        Host.NoErrors();
     }
 
     [Fact]
@@ -138,7 +137,7 @@ public class StoryMapTests
             Assert.Equal(path, Walk(to));
             Assert.Contains("scene " + MyScenesConfigs.LevelScenes[to - 1], Player.Log);
         }
-        NoErrors();
+        Host.NoErrors();
     }
 
     [Fact]
@@ -156,6 +155,6 @@ public class StoryMapTests
         }
         Assert.True(UnlockManager.instance.GetRateused());
         Assert.Contains(Player.Log, l => l.StartsWith("url market://"));
-        NoErrors();
+        Host.NoErrors();
     }
 }

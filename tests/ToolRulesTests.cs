@@ -41,7 +41,6 @@ public class ToolRulesTests
         Player.Run(1);
     }
 
-    static void Done() => Assert.DoesNotContain(Player.Log, l => l.StartsWith("error"));
 
     [Fact]
     public void HoverOnlyOverAnEnabledTargetUnderTheTriggerPoint()
@@ -53,7 +52,7 @@ public class ToolRulesTests
         Drop(a, 2, -4);
         Assert.NotEmpty(hovers);
         Assert.All(hovers, h => Assert.Equal("On", h));
-        Done();
+        Host.NoErrors();
     }
 
     [Fact]
@@ -72,7 +71,7 @@ public class ToolRulesTests
         Assert.True(c == null);
         Player.Run(1);
         Assert.Equal(11, over);
-        Done();
+        Host.NoErrors();
     }
 
     // Each tool counts once; btnProgress comes in only with every tool of tools finished, and its
@@ -103,6 +102,6 @@ public class ToolRulesTests
         Assert.Equal(3, UnlockManager.instance.GetUnlockMapLevel());
         Assert.Equal(3, BasePageManager.sharedData["UnlockedMap"]);
         Assert.NotNull(GameObject.Find("Map"));
-        Done();
+        Host.NoErrors();
     }
 }
