@@ -5,7 +5,8 @@ using UnityEngine.EventSystems;
 
 /// <summary>
 /// A UI tool dragged by the pointer: dragTarget follows it in world space, and once the drag ends
-/// it tweens back to where it was first picked up (or is destroyed, with DragBackEffect.Destroy).
+/// it tweens back to where it was first picked up (or shrinks away and is destroyed, with
+/// DragBackEffect.Destroy).
 /// </summary>
 public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
@@ -81,14 +82,20 @@ public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDrag
     public void BackPosition()
     {
         if (m_isDragging) EndDrag(null);
+        dragTarget.DOKill();
+        // The Destroy effect shrinks the tool away first, so tweens begun on its parts with this
+        // call (a poured bottle's cap going back) still end.
         if (backEffect == DragBackEffect.Destroy)
         {
-            if (OnTweenOverAction != null) OnTweenOverAction(this);
-            Destroy(gameObject);
+            enabled = false;
+            dragTarget.DOScale(0, 0.5f).OnComplete(() =>
+            {
+                if (OnTweenOverAction != null) OnTweenOverAction(this);
+                Destroy(gameObject);
+            });
             return;
         }
         m_isBacking = true;
-        dragTarget.DOKill();
         dragTarget.DOLocalMove(m_startPos, 0.5f).OnComplete(() =>
         {
             m_isBacking = false;

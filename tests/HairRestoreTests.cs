@@ -28,7 +28,7 @@ public class HairRestoreTests
     static void Set(object o, string field, object value) => o.GetType().GetField(field).SetValue(o, value);
 
     // A pouring popup: the pot with the pour spot and liquid on it, bottles above pouring with their
-    // Animator (1 s), each with its cap (top image) on the shelf, and the empty ones below.
+    // Animator (1 s), each with its cap (top image) on it, and the empty ones below.
     static Transform Pouring(BasePopUp p, string bg, string[] bottles, Hover hover)
     {
         Transform t = p.transform, row = Go("Bottles", t, 0, 3);
@@ -46,7 +46,7 @@ public class HairRestoreTests
             Animator a = Scenes.Ui<Animator>("Pour", b.transform);
             (a.states["pour"], a.defaultState) = (1, "pour");
             b.toolSkeleton = Off(a.transform);
-            b.tool_top_img = Scenes.Ui<Image>("Cap" + i, row, x, 0.4f);
+            b.tool_top_img = Scenes.Ui<Image>("Cap", b.transform, 0, 0.4f);
             Set(p, "emptyBottle" + bottles[i], Off(Go("Empty" + i, t, x, -3)));
         }
         return t;

@@ -68,8 +68,9 @@ public class ToolRulesTests
         Assert.Equal(Vector3.zero, moved);
         Assert.Equal(home, b.transform.position);
         Host.DragTo(c, Vector3.zero);
+        Player.Run(0.5f);
         Assert.True(c == null);
-        Player.Run(1);
+        Player.Run(0.5f);
         Assert.Equal(11, over);
         Host.NoErrors();
     }
