@@ -73,7 +73,8 @@ namespace Spine
 
 namespace Spine.Unity
 {
-    public class SkeletonAnimation : MonoBehaviour
+    // What both skeleton components share: the host sets animations (name -> seconds) and slots.
+    public abstract class SkeletonComponent : MonoBehaviour
     {
         public Dictionary<string, float> animations = new Dictionary<string, float>();
         public List<string> slots = new List<string>();
@@ -92,24 +93,10 @@ namespace Spine.Unity
         void Update() => state.Update(Time.deltaTime * timeScale);
     }
 
-    public class SkeletonGraphic : UnityEngine.UI.Graphic
-    {
-        public Dictionary<string, float> animations = new Dictionary<string, float>();
-        public List<string> slots = new List<string>();
-        public string startingAnimation;
-        public bool startingLoop;
-        public float timeScale = 1;
-        Spine.AnimationState m_state;
-        Skeleton m_skeleton;
+    public class SkeletonAnimation : SkeletonComponent { }
 
-        public Spine.AnimationState state => m_state ??= new Spine.AnimationState(n => HostData.Duration(animations, n, name));
-        public Spine.AnimationState AnimationState => state;
-        public Skeleton skeleton => m_skeleton ??= new Skeleton(() => slots);
-        public Skeleton Skeleton => skeleton;
-
-        void Awake() { if (!string.IsNullOrEmpty(startingAnimation)) state.SetAnimation(0, startingAnimation, startingLoop); }
-        void Update() => state.Update(Time.deltaTime * timeScale);
-    }
+    // The UI skeleton (a Graphic in the real runtime; nothing is drawn here).
+    public class SkeletonGraphic : SkeletonComponent { }
 
     static class HostData
     {
