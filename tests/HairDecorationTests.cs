@@ -96,7 +96,7 @@ public class HairDecorationTests
         UnlockManager.currentLv = 3;
         var view = View; var ui = Ui;
         Host.DragTo(ui.combTool, Head);
-        Player.Run(3);
+        Player.Run(4);
         Player.Click(GameObject.Find("Hair2"));
         Player.Run(3);
         // The braid: 210 strokes over the hair, three steps of 70.

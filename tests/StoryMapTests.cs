@@ -107,7 +107,9 @@ public class StoryMapTests
         Player.LoadScene("MapScene");
         Player.Tick();
         Assert.True(Open(2) && !Open(3) && !Node(4).GetComponent<Collider2D>().enabled);
+        Tap(6);
         Player.Run(1.5f);
+        Assert.DoesNotContain("sound UI/button_common", Player.Log);
         Assert.True(Open(3));
         Assert.Contains("sound UI/shiny", Player.Log);
         Assert.Equal("comb1.0_map ad", ModuleManager.Instance.modules.Single());

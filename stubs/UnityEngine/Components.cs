@@ -112,6 +112,7 @@ namespace UnityEngine
     }
 
     // size is in the object's local units (default 1x1); bounds and OverlapPoint go through its transform.
+    // A box scaled to 0 on x or y has no area: it is hit nowhere.
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = Vector2.one;
@@ -132,7 +133,7 @@ namespace UnityEngine
         }
         public override bool OverlapPoint(Vector2 point)
         {
-            if (!isActiveAndEnabled) return false;
+            if (!isActiveAndEnabled || transform.lossyScale.x == 0 || transform.lossyScale.y == 0) return false;
             var p = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
             return Mathf.Abs(p.x - offset.x) <= size.x / 2 && Mathf.Abs(p.y - offset.y) <= size.y / 2;
         }

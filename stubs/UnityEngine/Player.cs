@@ -88,11 +88,12 @@ namespace UnityEngine
         public static void KeyDown(KeyCode key) => Input.pendKeys.Add(key);
 
         // The first active object (itself, then its parents) with an enabled component implementing T.
-        // A graphic that is no raycast target lets the pointer through: nothing on it is hit.
+        // A graphic that is no raycast target, or an object scaled to 0 on x or y, lets the pointer through: nothing on it is hit.
         static GameObject Handler<T>(GameObject go)
         {
             var graphic = go ? go.GetComponent<UnityEngine.UI.Graphic>() : null;
-            if (graphic != null && !graphic.raycastTarget) return null;
+            var scale = go ? go.transform.lossyScale : Vector3.one;
+            if (graphic != null && !graphic.raycastTarget || scale.x == 0 || scale.y == 0) return null;
             for (var t = go ? go.transform : null; t != null; t = t.parent)
                 if (t.gameObject.activeInHierarchy && t.gameObject.components.Any(c => c is T && (!(c is Behaviour b) || b.enabled))) return t.gameObject;
             return null;
