@@ -3,10 +3,10 @@
 /// </summary>
 public static class MyScenesConfigs
 {
-    // The level scenes in map order (node lv1 is index 0); the seventh level is not in this code.
+    // The level scenes in map order (node lv1 is index 0).
     public static string[] LevelScenes =
     {
         "SaveThePrinceScene", "HairRestoreScene", "HairDecorationScene", "GarlandScene",
-        "PrinceMakeUpScene", "PrincessMakeUpScene", "Level7Scene"
+        "PrinceMakeUpScene", "PrincessMakeUpScene"
     };
 }

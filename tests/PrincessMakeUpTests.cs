@@ -89,6 +89,7 @@ public class PrincessMakeUpTests
         kept.SetActive(false);
         Player.AddPrefab("MakeUpEyePopup", () => Popup<MakeUpEyePopup>(p => new UnityAction<GameObject>[] { p.ChangeEyeShadowProporColor, p.ChangeEyeShadowHighlight, p.ChangeEyeShadowFigure }));
         Player.AddPrefab("MakeUpMouthPopup", () => Popup<MakeUpMouthPopup>(p => new UnityAction<GameObject>[] { p.ChangeProporColor, p.ChangeHighlight, p.ChangeFigure }));
+        UnlockManager.instance.SetUnlockMapLevel(6);
         Enter(6, Build);
         return hair;
     }
@@ -144,7 +145,7 @@ public class PrincessMakeUpTests
         Player.Run(1);
         Player.Click(ui.btnProgress.gameObject);
         Player.Run(3);
-        Host.OnMap(7);
+        Host.OnMap(6);
         Host.NoErrors();
     }
 
