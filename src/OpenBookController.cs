@@ -93,7 +93,7 @@ public class OpenBookController : MonoBehaviour, IBeginDragHandler, IEndDragHand
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        if (!this.enabled || m_isDown || !m_checkEnable)
+        if (!this.enabled || m_isDown || !m_checkEnable || m_currentNumIndex >= num.childCount)
         {
             return;
         }

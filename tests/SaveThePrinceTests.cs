@@ -290,6 +290,10 @@ public class SaveThePrinceTests
         Assert.Equal(1 / 6f, book.circle.fillAmount);
         Stroke(1, 2);
         Assert.Equal(2, Count("Effect/ding"));
+        for (int i = 2; i < 6; i++) Stroke(i, (i + 1) % 6);
+        Player.Run(3);
+        Stroke(5, 0);
+        Host.NoErrors();
     }
 
     [Fact]
