@@ -157,6 +157,13 @@ public class FoamTool : BaseTool
         // adds, since nothing here stops it.
         if (foamsDictionary.Count >= total * 0.9f)
         {
+            // Deselected, the tool no longer handles the mouse-up, so the drag ends here.
+            if (!string.IsNullOrEmpty(m_dragingToolSoundId))
+            {
+                AudioManager.Instance.StopMusicByGUID(m_dragingToolSoundId);
+                m_dragingToolSoundId = null;
+            }
+            m_isMouseMoved = false;
             DisableCurrentFoamTool();
             FinishTool();
         }

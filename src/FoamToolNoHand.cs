@@ -112,10 +112,12 @@ public class FoamToolNoHand : BaseTool
     public virtual void CheckToolDone()
     {
         int foamsCount = foamZonePoints.Count;
-        // Done at 80% coverage, e.g. 8 of 10 points; this can fire again on every later add.
+        // Done at 80% coverage, e.g. 8 of 10 points; this runs again on every later add, so
+        // OnToolBack is taken off before it is added, to be called once.
         if (foamsDictionary.Count >= foamsCount * 0.8f)
         {
             FinishTool();
+            m_drag.OnTweenOverAction -= OnToolBack;
             m_drag.OnTweenOverAction += OnToolBack;
         }
     }

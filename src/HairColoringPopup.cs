@@ -203,9 +203,9 @@ public class HairColoringPopup : BasePopUp {
                 // holds.
                 slider.value += 0.125f;
               
-                // Drops already in flight can still land after completion. The slider clamps at 1,
-                // so each late drop passes this check again and adds another close listener.
-                if (slider.value == 1)
+                // Drops already in flight can still land after completion, with the slider clamped
+                // at 1; m_isComplete lets only the first completion through.
+                if (slider.value == 1 && !m_isComplete)
                 {
                     m_isComplete = true;
                     

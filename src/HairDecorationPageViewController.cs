@@ -250,6 +250,7 @@ public class HairDecorationPageViewController : BaseView
         Debug.Log(currentHairStyleIndex + "------currentHairStyleIndex");
         StartCoroutine(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, url, highlight.gameObject));
         currentHairHighlightIndex = index;
+        m_isHightlightShow = true;
     }
 	
     /// <summary>
@@ -316,6 +317,7 @@ public class HairDecorationPageViewController : BaseView
         AudioManager.Instance.PlaySoundEffect("UI/shiny");
         StartCoroutine(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, url, hairBow.gameObject));
         currentHairBowIndex = index;
+        m_isHairBowShow = true;
     }
     /// <summary>
     /// 梳子拖动发尾头，显示发尾
@@ -378,5 +380,6 @@ public class HairDecorationPageViewController : BaseView
         AudioManager.Instance.PlaySoundEffect("UI/shiny");
         StartCoroutine(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, url, hairTail.gameObject));
         currentHairTailIndex = index;
+        m_isHairTailShow = true;
     }
 }

@@ -100,7 +100,7 @@ public class SaveThePrincePageViewControoler : MonoBehaviour
 				temp.DOLocalRotate(new Vector3(0, 0, 360), 0.2f, RotateMode.FastBeyond360)
 					.SetLoops(3).OnComplete(() => 
 					{
-						GameObject.Destroy(cirrusGo);
+						GameObject.Destroy(temp.gameObject);
 						// The level tracks six tool tasks; whichever handler completes the sixth
 						// starts the talk sequence and blocks input meanwhile.
 						if (SaveThePrincePageManager.Instance.uiController.toolsFinishedCount == 6)

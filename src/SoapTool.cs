@@ -44,6 +44,7 @@ public class SoapTool : FoamToolNoHand
         if (foamsDictionary.Count >= foamsCount * 0.8f && RemoveDirtys())
         {
             FinishTool();
+            m_drag.OnTweenOverAction -= OnToolBack;
             m_drag.OnTweenOverAction += OnToolBack;
         }
     }

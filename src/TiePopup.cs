@@ -31,8 +31,9 @@ public class TiePopup : BasePopUp {
 		Sequence seq = DOTween.Sequence();
 		seq.Append(hand.DOLocalMoveY(pos.y-150f,0.8f));
 		seq.Append(hand.DOLocalMoveY(pos.y,0.8f));
-		// Loops forever until OnMouseOver kills the tween on the first press.
-		seq.Play().SetLoops(-1);
+		// Loops forever until OnMouseOver kills the tween on the first press; it is targeted at the
+		// hand for that.
+		seq.Play().SetLoops(-1).SetTarget(hand);
 	}
 
 	void OnMouseOver() {

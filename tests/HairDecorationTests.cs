@@ -137,8 +137,16 @@ public class HairDecorationTests
         var view = View;
         Host.DragTo(Ui.combTool, Head);
         Player.Run(3);
-        view.ChangeHairStyle(1);
+        view.ChangeHairStyle(view.currentHairStyleIndex = 1);
         Assert.Equal(Type.SingleBraid, view.hairType);
+        // A highlight and a bow shown by their tools follow a change of style.
+        Host.DragTo(Ui.tools[1], Head);
+        Player.Run(4);
+        Host.DragTo(Ui.tools[3], Head);
+        view.ChangeHairStyle(view.currentHairStyleIndex = 2);
+        Assert.Equal("HairDecoration/tiaoran/hair2_tiao1.png", view.highlight.sprite.name);
+        Assert.Equal("HairDecoration/fashi/hair2_fa_shi1.png", view.hairBow.sprite.name);
+        view.ChangeHairStyle(1);
         view.ChangeHairBow(new GameObject("bow_1"));
         view.ChangeHairTail(new GameObject("tail_0"));
         Sprite bow = view.hairBow.sprite;

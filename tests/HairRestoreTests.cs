@@ -194,7 +194,10 @@ public class HairRestoreTests
         Assert.Equal("Story/LevelStory/storyboard2_1.png", story.text.sprite.name);
         Click(story, 2);
 
-        Drag(ui.shampooTool, Row(3.6f), 1);
+        Host.DragTo(ui.shampooTool, Row(3.6f), 40);
+        // Foams added past 80% send the shampoo back once.
+        Assert.Equal(2, ui.shampooTool.GetComponent<UGUIDrag>().OnTweenOverAction.GetInvocationList().Length);
+        Player.Run(1);
         Drag(ui.showerTool, Row(3.6f), 2);
         Drag(ui.towelTool, Water, 0);
         Stir(ui.towelTool, Water, 160, 0);
@@ -268,7 +271,11 @@ public class HairRestoreTests
         Player.Run(2);
         Stir(dye.stickTool, dye.stickTool.position, 7 * 41 + 40, 2);
         Assert.Equal(0.875f, dye.slider.value);
-        Stir(dye.stickTool, dye.stickTool.position, 1, 2);
+        // Stirred faster than a drop falls, the late drop completes nothing again.
+        Stir(dye.stickTool, dye.stickTool.position, 1, 0);
+        for (int i = 0; i < 41; i++) dye.OnStickToolDrag();
+        Player.Run(2);
+        Assert.Equal(2, Player.Log.Count(l => l == "sound Effect/theStarsFlash")); // the potion's and the dye's
         Assert.True(!dye && ui.isToolFinished("EmptyBowl") && ui.fullBowTool.gameObject.activeSelf);
         Host.NoErrors();
     }

@@ -140,6 +140,8 @@ public class PrinceMakeUpTests
 
         Drag(soap, P(-1.5f, 1.5f), P(1.5f, 1.5f));
         Drag(soap, P(1.5f, 1.5f), P(-1.5f, 1.5f));
+        // Rubbed on past the finish, the soap still goes back to the towel once.
+        Assert.Equal(2, soap.drager.OnTweenOverAction.GetInvocationList().Length);
         Player.Run(1);
         Assert.True(dirt.childCount == 0 && !soap.gameObject.activeSelf && towel.gameObject.activeSelf);
         Drag(towel, P(-1.5f, 1.5f), P(1.5f, 1.5f));

@@ -89,7 +89,7 @@ namespace DG.Tweening
         internal readonly List<(Tween tween, float at)> items = new List<(Tween, float)>();
         internal Sequence() { ease = Ease.Linear; }
         internal override bool Dead => killed || items.Any(i => i.tween.Dead);
-        internal override bool Has(object t) => items.Any(i => i.tween.Has(t));
+        internal override bool Has(object t) => target != null && target == t || items.Any(i => i.tween.Has(t));
 
         // Each child runs on its own slice of the sequence; children not reached yet are left alone.
         internal override void Apply(float p)
@@ -169,6 +169,7 @@ namespace DG.Tweening
         public static T SetDelay<T>(this T t, float d) where T : Tween { t.delay = d; return t; }
         public static T OnComplete<T>(this T t, TweenCallback cb) where T : Tween { t.onComplete = cb; return t; }
         public static T Play<T>(this T t) where T : Tween => t;
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
         public static CustomYieldInstruction WaitForCompletion(this Tween t) => new WaitForTween(t);
 
         public static Sequence Append(this Sequence s, Tween t)
