@@ -1,4 +1,5 @@
-// Level 4, garland: its scene and branch popup as the editor holds them, the job and its rules.
+// Level 4, garland: its scene and branch popup as the editor holds them, the
+// play-through and its rules.
 using DG.Tweening;
 using Spine.Unity;
 using UnityEngine;

@@ -1,4 +1,5 @@
-// Level 3, hair decoration: its scene and popups as the editor holds them, the job and its rules.
+// Level 3, hair decoration: its scene and popups as the editor holds them, the
+// play-through and its rules.
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,5 @@
-// Level 2, hair restore: its scene and prefabs as the editor holds them, the job and its rules.
+// Level 2, hair restore: its scene and prefabs as the editor holds them, the
+// play-through and its rules.
 using System.Linq;
 using Spine.Unity;
 using UnityEngine;

@@ -1,4 +1,5 @@
-// Level 5, prince make-up: its scene and TiePopup as the editor holds them, the job and its rules.
+// Level 5, prince make-up: its scene and TiePopup as the editor holds them, the
+// play-through and its rules.
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,5 @@
-// Level 6, princess make-up: its scene and popups as the editor holds them, the job and its rules.
+// Level 6, princess make-up: its scene and popups as the editor holds them, the
+// play-through and its rules.
 using System;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,4 +1,4 @@
-// Job 13, the store and the locks: the prince level (locked, with a locked clothes icon), the home
+// The store and the locks: the prince level (locked, with a locked clothes icon), the home
 // page's store and the map's ad, with the billing stand-in unpaid unless the test approves.
 using Spine.Unity;
 using UnityEngine;
@@ -22,7 +22,7 @@ public class StoreTests
     static void Tap(string button) { Player.Click(Store("/" + button)); Player.Run(1); }
 
 
-    // PrinceMakeUpScene as the editor holds what this job reaches; the icon is returned.
+    // PrinceMakeUpScene as the editor holds what these tests reach; the icon is returned.
     static ToolIconButton[] AddPrinceScene()
     {
         ToolIconButton[] icon = new ToolIconButton[1];
@@ -139,7 +139,7 @@ public class StoreTests
         Host.NoErrors();
     }
 
-    // Issue 5: the saved current level and the highest map level come back after Init.
+    // The saved current level and the highest map level come back after Init.
     [Fact]
     public void SavedProgressComesBackAfterInit()
     {

@@ -459,7 +459,7 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        // One frame, in the order the brief fixes.
+        // One frame, in the order Unity runs it.
         internal static void Frame()
         {
             foreach (var mb in behaviours.ToArray())
