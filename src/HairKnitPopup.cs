@@ -1,7 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 
-public class HairKnitPopUp : BasePopUp
+public class HairKnitPopup : BasePopUp
 {
     /// <summary>
     /// Counts hover callbacks; every 70 advance the braid one step and reset.

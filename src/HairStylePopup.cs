@@ -58,7 +58,7 @@ public class HairStylePopup : BasePopUp
         AudioManager.Instance.PlaySoundEffect("Effect/theStarsFlash");
         // The braid popup opens after this one has closed.
         onCloseEvent.AddListener(delegate {
-            BasePopUp.Show<HairKnitPopUp>("HairKnitPopup", hair);
+            BasePopUp.Show<HairKnitPopup>("HairKnitPopup", hair);
         });
     }
 }

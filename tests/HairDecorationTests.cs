@@ -35,7 +35,7 @@ public class HairDecorationTests
         });
         Player.AddPrefab("HairKnitPopup", () =>
         {
-            var p = Scenes.Ui<HairKnitPopUp>("HairKnitPopup");
+            var p = Scenes.Ui<HairKnitPopup>("HairKnitPopup");
             p.preloadSprites.Add("HairDecoration/shutou/shu_tou1.png");
             var hair = Host.Target("Hair", p.transform, 0, 0, 3);
             p.hair = hair.GetComponent<SpriteRenderer>();
@@ -101,7 +101,7 @@ public class HairDecorationTests
         Player.Click(GameObject.Find("Hair2"));
         Player.Run(3);
         // The braid: 210 strokes over the hair, three steps of 70.
-        var knit = GameObject.Find("HairKnitPopup(Clone)").GetComponent<HairKnitPopUp>();
+        var knit = GameObject.Find("HairKnitPopup(Clone)").GetComponent<HairKnitPopup>();
         Vector2 at = Host.Screen(knit.hair.transform.position);
         Player.Drag(knit.tool.gameObject, at, at + new Vector2(1, 0), 210);
         Player.Run(2);
