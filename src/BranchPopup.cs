@@ -54,10 +54,9 @@ public class BranchPopup : BasePopUp
 
             ParticleManager.ParticlePlay("ReplaceParticle", transform, transform.position);
 
-            string url = string.Empty;
             // The image for the current step loads before m_step rises, so step 6 still loads
             // "branch_knit6.png" and then closes.
-            url = @"Garland/BranchKnit/branch_knit" + m_step + ".png";
+            string url = @"Garland/BranchKnit/branch_knit" + m_step + ".png";
             StartCoroutine(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, url, branch));
 
             if (m_step == 6)
@@ -98,8 +97,7 @@ public class BranchPopup : BasePopUp
                 ParticleManager.ParticlePlay("ReplaceParticle", transform, transform.position);
                 AudioManager.Instance.PlaySoundEffect("UI/RopeSwing");
 
-                string url = string.Empty;
-                url = @"Garland/BranchKnit/branch_knit" + m_step + ".png";
+                string url = @"Garland/BranchKnit/branch_knit" + m_step + ".png";
                 StartCoroutine(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, url, branch));
 
                 hand.gameObject.SetActive(true);
@@ -134,8 +132,7 @@ public class BranchPopup : BasePopUp
 
             ParticleManager.ParticlePlay("ReplaceParticle", transform, transform.position);
             AudioManager.Instance.PlaySoundEffect("UI/RopeSwing");
-            string url = string.Empty;
-            url = @"Garland/BranchKnit/branch_knit" + m_step + ".png";
+            string url = @"Garland/BranchKnit/branch_knit" + m_step + ".png";
             StartCoroutine(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, url, branch, () =>
             {
                 hand.gameObject.SetActive(true);
@@ -178,7 +175,7 @@ public class BranchPopup : BasePopUp
                 m_totalCount++;
                 // Example: with slipedCount 10, twenty swipes fill the slider across the two swipe
                 // steps.
-                slider.value = (float)(m_totalCount) / (float)(slipedCount*2);
+                slider.value = (float)m_totalCount / (slipedCount*2);
 
                 if (m_slipCount == slipedCount)
                 {

@@ -156,8 +156,7 @@ public class HairDecorationPageViewController : BaseView
     {
         // Always shows the first fringe; other fringes come from ChangeFringe.
         StartCoroutine(SpriteLoader.LoadTexture(SpriteLoader.ResourceType.StreamingAssets, @"HairDecoration/liuhai/liu_hai1.png", fringe.gameObject));
-        var drager = tool.drager;
-        drager.BackPosition();
+        tool.drager.BackPosition();
         AudioManager.Instance.PlaySoundEffect("UI/shiny");
         tool.removeIndicator(tool.currentCollider.name);
         FringeReplaceParticle.Play();
@@ -260,8 +259,7 @@ public class HairDecorationPageViewController : BaseView
     {
         // Always starts from bow 1; taps on the bow bar then pick others.
         ShowHairBow(1);
-        var drager = tool.drager;
-        drager.BackPosition();
+        tool.drager.BackPosition();
         tool.removeIndicator(tool.currentCollider.name);
         if (hairType == HairType.DoubleBraid)
         {
@@ -325,8 +323,7 @@ public class HairDecorationPageViewController : BaseView
     public void OnHoverHairTail(CollisionTriggerTool tool)
     {
         ShowHairTail(1);
-        var drager = tool.drager;
-        drager.BackPosition();
+        tool.drager.BackPosition();
         tool.removeIndicator(tool.currentCollider.name);
         if (hairType == HairType.DoubleBraid)
         {

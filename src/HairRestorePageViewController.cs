@@ -103,7 +103,7 @@ public class HairRestorePageViewController : MonoBehaviour {
 
     public void ShowMagicMedicinePopup(Transform tool)
     {
-        BasePopUp pop = BasePopUp.Show<MagicMedicinePopup>("MagicMedicinePopup", tool);
+        BasePopUp.Show<MagicMedicinePopup>("MagicMedicinePopup", tool);
     }
 
     public void OnMagicToolHover(CollisionTriggerTool tool)
@@ -118,10 +118,8 @@ public class HairRestorePageViewController : MonoBehaviour {
        tool.transform.GetComponent<RectTransform>().DOAnchorPos(new Vector2(233,180),0.5f)
        .OnComplete(()=>{
            Sequence mySequence = DOTween.Sequence();
-           Tweener tweener = tool.transform.DORotate(new Vector3(0,0,15),0.1f);
-           Tweener tweener2 = tool.transform.DORotate(new Vector3(0,0,-15),0.1f);
-           mySequence.Append(tweener);
-           mySequence.Append(tweener2);
+           mySequence.Append(tool.transform.DORotate(new Vector3(0,0,15),0.1f));
+           mySequence.Append(tool.transform.DORotate(new Vector3(0,0,-15),0.1f));
            mySequence.Play().SetLoops(2).OnComplete(()=>{
                tool.transform.eulerAngles = Vector3.zero;
 
@@ -200,7 +198,7 @@ public class HairRestorePageViewController : MonoBehaviour {
 
     public void ShowHairColoringPopup(Transform tool)
     {
-        BasePopUp pop = BasePopUp.Show<HairColoringPopup>("HairColoringPopup", tool);
+        BasePopUp.Show<HairColoringPopup>("HairColoringPopup", tool);
     }
 
     /// <summary>

@@ -151,8 +151,7 @@ public class HomePageManager : GamePageManager
         {
             m_showQuitDialog = true;
 
-            ConfirmPopUpController cpuc = ConfirmPopUpController.CreateAlert();
-            cpuc.Show("Are you sure you want to quit this game?", delegate (bool result)
+            ConfirmPopUpController.CreateAlert().Show("Are you sure you want to quit this game?", delegate (bool result)
             {
 
                 m_showQuitDialog = false;

@@ -141,7 +141,7 @@ public class OpenBookController : MonoBehaviour, IBeginDragHandler, IEndDragHand
 
             m_currentNumIndex++;
             // The circle fill assumes six points: each segment adds 1/6.
-            circle.fillAmount = ((float)1 / 6) * m_currentNumIndex;
+            circle.fillAmount = (1f / 6) * m_currentNumIndex;
 
             // The guard stops the index from running past the lights array on the final segment.
             if (m_currentNumIndex < num.childCount)

@@ -93,7 +93,7 @@ namespace UnityEngine
         {
             down = pendDown; up = pendUp; pendDown = pendUp = false;
             keys = pendKeys; pendKeys = new HashSet<KeyCode>();
-            axis = (Vector2)(mouse - lastMouse) * 0.1f;
+            axis = (mouse - lastMouse) * 0.1f;
             lastMouse = mouse;
         }
         internal static void Reset()

@@ -491,8 +491,7 @@ namespace UnityEngine
             var src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null)
             {
-                var copy = (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
-                return copy;
+                return (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
             }
             BeginBuild();
             GameObject dst;
