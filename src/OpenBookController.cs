@@ -203,8 +203,8 @@ public class OpenBookController : MonoBehaviour, IBeginDragHandler, IEndDragHand
     bool CheckPointInDis(Vector3 point1, Vector3 point2, float distance)
     {
         Vector3 dis = point1 - point2;
-        float m_Dis = (dis.x * dis.x) + (dis.y * dis.y);
-        if (m_Dis < distance)
+        float sqrDis = (dis.x * dis.x) + (dis.y * dis.y);
+        if (sqrDis < distance)
         {
             return true;
         }
